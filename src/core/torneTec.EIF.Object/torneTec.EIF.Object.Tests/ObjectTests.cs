@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace torneTec.EIF.Tests
+{
+    public class ObjectTests
+    {
+        [Fact]
+        public void CreateObjectMakesMultipleAnewAndSingletonOnceAndCallsInitHook()
+        {
+            Objects.Import(Objects.ObjectType("T.Multi") + Objects.ObjectType("T.Single", "CreateType=\"Singleton\""));
+
+            IFObject multi = Object.CreateObject<IFObject>("T.Multi");
+            Assert.NotSame(multi, Object.CreateObject<IFObject>("T.Multi"));
+            IFObject single = Object.CreateObject<IFObject>("T.Single");
+            Assert.Same(single, Object.CreateObject<IFObject>("T.Single"));
+            Assert.Equal("T.Single", single.GetObjType());
+            Assert.Equal(1, ((dynamic)single).InitCount);
+        }
+
+        [Fact]
+        public void CreateObjectNamesTheObjectAndGivesNullForAnUnknownType()
+        {
+            Objects.Import(Objects.ObjectType("N.Named"));
+
+            Assert.Equal("alice", Object.CreateObject<IFObject>("alice", "N.Named").GetObjName());
+            Assert.Null(Object.CreateObject<IFObject>("N.Unknown"));
+            Assert.Null(Object.CreateObject<IFObject>("bob", "N.Unknown"));
+        }
+
+        [Fact]
+        public void CompositionReachesItsChildrenAndSkipsAChildOfUnknownType()
+        {
+            StringWriter console = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                Objects.Import(Objects.ObjectType("C.Front") + Objects.ObjectType("C.Back")
+                    + "<ObjectComposition><Type>C.Car</Type>"
+                    + "<Child><Name>front</Name><Type>C.Front</Type></Child>"
+                    + "<Child><Name>ghost</Name><Type>C.Ghost</Type></Child>"
+                    + "<Child><Name>back</Name><Type>C.Back</Type></Child></ObjectComposition>");
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+
+            Object car = Object.CreateObject<Object>("C.Car");
+            Assert.Equal(new List<string> { "front", "back" }, car.GetChildNames());
+            Assert.Equal("C.Front", car.GetInterface<IFObject>("front").GetObjType());
+            Assert.Equal("C.Back", Object.GetInterface<IFObject>(car, "back").GetObjType());
+            Assert.Null(car.GetInterface<IFObject>("ghost"));
+            Assert.Contains("[Error:] torneTec.EIF.Object: For Object 'C.Car' skipped not available child object 'C.Ghost'", console.ToString());
+        }
+
+        [Fact]
+        public void LoadPreloadObjectsCreatesPreTypesOnly()
+        {
+            Objects.Import(Objects.ObjectType("P.Pre", "CreateType=\"Singleton\" LoadType=\"Pre\"")
+                + Objects.ObjectType("P.Post", "CreateType=\"Singleton\""));
+
+            Object.LoadPreloadObjects();
+
+            Object any = new Object("any");
+            Assert.Equal(1, any.GetObject<dynamic>("P.Pre").InitCount);
+            Assert.Null(any.GetObject<IFObject>("P.Post"));
+        }
+
+        [Fact]
+        public void GetObjectReturnsTheCreatedSingletonsInstance()
+        {
+            Objects.Import(Objects.ObjectType("G.Single", "CreateType=\"Singleton\""));
+
+            IFObject single = Object.CreateObject<IFObject>("G.Single");
+
+            Assert.Same(single, new Object("any").GetObject<IFObject>("G.Single"));
+        }
+
+        [Fact]
+        public void RegisteredSlaveObjectIsReachedByItsName()
+        {
+            Objects.Import(Objects.ObjectType("R.Helper"));
+            Object holder = new Object("R.Holder");
+
+            holder.RegisterSlaveObject("helper", Object.CreateObject<Object>("R.Helper"));
+
+            Assert.Equal("R.Helper", holder.GetInterface<IFObject>("helper").GetObjType());
+        }
+
+        [Fact]
+        public void GetFilePathFromLocationCutsTheFileScheme()
+        {
+            Assert.Equal("/opt/a.dll", Object.GetFilePathFromLocation("file:///opt/a.dll"));
+            Assert.Equal("/opt/a.dll", Object.GetFilePathFromLocation("/opt/a.dll"));
+            Assert.Null(Object.GetFilePathFromLocation(null));
+        }
+    }
+}
