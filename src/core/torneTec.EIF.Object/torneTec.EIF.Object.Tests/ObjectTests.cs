@@ -58,6 +58,21 @@ namespace torneTec.EIF.Tests
         }
 
         [Fact]
+        public void CompositionGivesTheSameObjectForTheSameChildName()
+        {
+            Objects.Import(Objects.ObjectType("K.Wheel")
+                + "<ObjectComposition><Type>K.Car</Type>"
+                + "<Child><Name>left</Name><Type>K.Wheel</Type></Child>"
+                + "<Child><Name>right</Name><Type>K.Wheel</Type></Child></ObjectComposition>");
+
+            Object car = Object.CreateObject<Object>("K.Car");
+            IFObject left = car.GetInterface<IFObject>("left");
+
+            Assert.Same(left, car.GetInterface<IFObject>("left"));
+            Assert.NotSame(left, car.GetInterface<IFObject>("right"));
+        }
+
+        [Fact]
         public void LoadPreloadObjectsCreatesPreTypesOnly()
         {
             Objects.Import(Objects.ObjectType("P.Pre", "CreateType=\"Singleton\" LoadType=\"Pre\"")

@@ -320,7 +320,7 @@ namespace torneTec.EIF
             {
                 if (childObject.Interface.Contains(ifTypeName))
                 {
-                    IFType t = LoadChildObjectPerform<IFType>("", childObject, parent);
+                    IFType t = LoadChildObjectPerform<IFType>(name, childObject, parent);
                     return t;
                 }
             }
@@ -331,7 +331,7 @@ namespace torneTec.EIF
             {
                 if (HasChildInterface("", ifTypeName, childObject))
                 {
-                    IFType t = LoadChildObjectPerform<IFType>("", childObject, parent);
+                    IFType t = LoadChildObjectPerform<IFType>(name, childObject, parent);
                     return t;
                 }
             }
