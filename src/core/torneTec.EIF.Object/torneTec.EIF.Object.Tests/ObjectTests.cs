@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace torneTec.EIF.Tests
@@ -112,6 +113,15 @@ namespace torneTec.EIF.Tests
             Assert.Equal("/opt/a.dll", Object.GetFilePathFromLocation("file:///opt/a.dll"));
             Assert.Equal("/opt/a.dll", Object.GetFilePathFromLocation("/opt/a.dll"));
             Assert.Null(Object.GetFilePathFromLocation(null));
+        }
+
+        [Fact]
+        public void RelativeLocationsResolveToTheProgramsFolder()
+        {
+            string expected = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "plugin.dll");
+
+            Assert.Equal(expected, Object.GetFilePathFromLocation("file://.\\plugin.dll"));
+            Assert.Equal(expected, Object.GetFilePathFromLocation(".\\plugin.dll"));
         }
     }
 }

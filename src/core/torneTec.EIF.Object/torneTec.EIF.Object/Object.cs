@@ -870,8 +870,8 @@ namespace torneTec.EIF
 			if (ToolHome == null)
 			{
 				Assembly a = Assembly.GetEntryAssembly();
-				int index = a.Location.LastIndexOf("\\");
-				ToolHome = a.Location.Substring(0, index) + "\\";
+				int index = a.Location.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+				ToolHome = a.Location.Substring(0, index) + System.IO.Path.DirectorySeparatorChar;
 			}
             return ToolHome;
         }
