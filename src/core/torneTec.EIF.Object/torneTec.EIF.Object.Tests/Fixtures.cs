@@ -42,6 +42,18 @@ namespace torneTec.EIF.Tests
         }
     }
 
+    public interface ILoadable
+    {
+    }
+
+    ///-------------------------------------------------------------------------------------------------
+    /// <summary>	The class behind Object.LoadInterface, which makes it with its parameterless constructor. </summary>
+    ///-------------------------------------------------------------------------------------------------
+    public class Loadable : Object, ILoadable
+    {
+        public Loadable() : base("unknown") { }
+    }
+
     internal static class Objects
     {
         public static void Import(string xml)
@@ -53,9 +65,9 @@ namespace torneTec.EIF.Tests
             Object.ImportObjectConfig(doc.ChildNodes);
         }
 
-        public static string ObjectType(string type, string attributes = "")
+        public static string ObjectType(string type, string attributes = "", string assemblyType = "torneTec.EIF.Tests.Probe", string interfaces = "")
         {
-            return "<ObjectType " + attributes + "><Type>" + type + "</Type><AssemblyType>torneTec.EIF.Tests.Probe</AssemblyType>"
+            return "<ObjectType " + attributes + "><Type>" + type + "</Type><AssemblyType>" + assemblyType + "</AssemblyType>" + interfaces
                 + "<LocationDLL>" + typeof(Probe).Assembly.Location + "</LocationDLL></ObjectType>";
         }
     }

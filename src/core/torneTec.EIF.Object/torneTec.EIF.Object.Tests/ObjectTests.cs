@@ -108,6 +108,20 @@ namespace torneTec.EIF.Tests
         }
 
         [Fact]
+        public void LoadInterfaceMakesTheClassOfAListedInterface()
+        {
+            Objects.Import(Objects.ObjectType("L.Loadable", "", "torneTec.EIF.Tests.Loadable", "<Interface>torneTec.EIF.Tests.ILoadable</Interface>"));
+            Object any = new Object("any");
+
+            Object loaded = any.LoadInterface("L.Loadable", "torneTec.EIF.Tests.ILoadable");
+
+            Assert.Equal("torneTec.EIF.Tests.Loadable", loaded.GetType().FullName);
+            Assert.Equal("L.Loadable", loaded.type);
+            Assert.Null(any.LoadInterface("L.Loadable", "torneTec.EIF.IFObject"));
+            Assert.Null(any.LoadInterface("L.Unknown", "torneTec.EIF.Tests.ILoadable"));
+        }
+
+        [Fact]
         public void GetFilePathFromLocationCutsTheFileScheme()
         {
             Assert.Equal("/opt/a.dll", Object.GetFilePathFromLocation("file:///opt/a.dll"));

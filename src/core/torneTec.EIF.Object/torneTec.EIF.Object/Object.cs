@@ -613,8 +613,8 @@ namespace torneTec.EIF
 		///-------------------------------------------------------------------------------------------------
         public Object LoadInterface(string objectType, /* typename */ string interfaceType)
         {
-            if (!ObjectTypeDatabase.ContainsKey(objectType)) { return null; }
-            ObjectTypeInfo objectInfo = ObjectTypeDatabase[objectType];
+            if (!ObjectTypeDatabase.ContainsKey(objectType) || !ObjectTypeDatabase[objectType].Child.ContainsKey("")) { return null; }
+            ObjectTypeInfo objectInfo = ObjectTypeDatabase[objectType].Child[""].Values.First();
             if (!objectInfo.Interface.Contains(interfaceType)) { return null; }
 
 			Assembly myAssembly = null;
