@@ -108,6 +108,40 @@ namespace torneTec.EIF.Tests
         }
 
         [Fact]
+        public void ObjectConfigReachesEveryCreatedObjectOnce()
+        {
+            Objects.Import(Objects.ObjectType("F.Greeter")
+                + "<ObjectComposition><Type>F.Desk</Type><Child><Name>front</Name><Type>F.Greeter</Type></Child></ObjectComposition>"
+                + "<ObjectConfig><Type>F.Greeter</Type><Location>a.xml</Location><Location>b.xml</Location><Location>a.xml</Location></ObjectConfig>");
+
+            List<IFObject> greeters = new List<IFObject>
+            {
+                Object.CreateObject<IFObject>("F.Greeter"),
+                Object.CreateObject<IFObject>("F.Greeter"),
+                Object.CreateObject<Object>("F.Desk").GetInterface<IFObject>("front")
+            };
+
+            foreach (dynamic greeter in greeters)
+            {
+                Assert.Equal(new List<string> { "a.xml", "b.xml" }, greeter.Received);
+                Assert.Equal(1, greeter.InitCount);
+            }
+        }
+
+        [Fact]
+        public void ObjectConfigHandsACreatedSingletonItsNewLocations()
+        {
+            Objects.Import(Objects.ObjectType("S.Greeter", "CreateType=\"Singleton\""));
+            dynamic greeter = Object.CreateObject<IFObject>("S.Greeter");
+
+            Objects.Import("<ObjectConfig><Type>S.Greeter</Type><Location>a.xml</Location><Location>b.xml</Location></ObjectConfig>");
+            Objects.Import("<ObjectConfig><Type>S.Greeter</Type><Location>b.xml</Location><Location>c.xml</Location></ObjectConfig>"
+                + "<ObjectConfig><Type>S.Unknown</Type><Location>d.xml</Location></ObjectConfig>");
+
+            Assert.Equal(new List<string> { "a.xml", "b.xml", "c.xml" }, greeter.Received);
+        }
+
+        [Fact]
         public void LoadInterfaceMakesTheClassOfAListedInterface()
         {
             Objects.Import(Objects.ObjectType("L.Loadable", "", "torneTec.EIF.Tests.Loadable", "<Interface>torneTec.EIF.Tests.ILoadable</Interface>"));

@@ -397,7 +397,7 @@ namespace torneTec.EIF
 
             // Call Init() Hook if available.
             IFObjInitHook initHook = Object.GetInterface<IFObjInitHook>(retObj);
-            if (null != initHook)
+            if ((null != initHook) && !objectInfo.VirtualObject)
             {
                 initHook.InitHook();
             }
@@ -460,26 +460,11 @@ namespace torneTec.EIF
         {
             ObjType retVal;
 
-			bool ObjCreated = objectInfo.ObjCreated;
 			object obj = objectInfo.CreateInstance(baseObject);
 			if (null == obj)
 			{
 				return default(ObjType);
 			}
-
-            if ((!ObjCreated) || (CreateType.Multiple == objectInfo.CreateType))
-            {
-                // Copy of configuration settings ...
-                // COPY OF CONFIGURATION
-                if (0 < objectInfo.LocationConfig.Count)
-                {
-                    IFConfigurationImporter cImport = Object.GetInterface<IFConfigurationImporter>(obj);
-                    if (null != cImport)
-                    {
-                        cImport.ImportConfig(objectInfo.LocationConfig);
-                    }
-                }
-            }
 
             retVal = (ObjType)obj;
             return retVal;
@@ -788,12 +773,14 @@ namespace torneTec.EIF
             Dictionary<string, List<string>> xNodeData = XMLImporter.GetXMLContent(xNode, torneTec_EIF_ObjectConfigType);
 
             string objectType = xNodeData["Type"][0];
-            if (!ObjectTypeDatabase.ContainsKey(objectType))
+            if (!ObjectTypeDatabase.ContainsKey(objectType) || !ObjectTypeDatabase[objectType].Child.ContainsKey(""))
             {
                 return;
             }
 
-            ObjectTypeInfo oTypeInfo = ObjectTypeDatabase[objectType];
+            // the Locations stand on the type's assembly entry, which creates its objects
+            ObjectTypeInfo oTypeInfo = ObjectTypeDatabase[objectType].Child[""].Values.First();
+            int known = oTypeInfo.LocationConfig.Count;
 
             oTypeInfo.AddConfig(xNodeData["Location"]);
 
@@ -802,15 +789,11 @@ namespace torneTec.EIF
                 oTypeInfo.ObjCreated
                 )
             {
-                Object root = (Object)oTypeInfo.CreateInstance(null);
+                object root = oTypeInfo.CreateInstance(null);
 
                 IFConfigurationImporter confImport = Object.GetInterface<IFConfigurationImporter>(root);
 
-                List<Location> locations = new List<Location>();
-                foreach (string s in xNodeData["Location"])
-                {
-                    locations.Add(new Location(s));
-                }
+                List<Location> locations = oTypeInfo.LocationConfig.GetRange(known, oTypeInfo.LocationConfig.Count - known);
                 if (null != confImport)
                 {
                     confImport.ImportConfig(locations);
