@@ -56,6 +56,12 @@ namespace torneTec.EIF.Tests
             Assert.Equal("C.Back", Object.GetInterface<IFObject>(car, "back").GetObjType());
             Assert.Null(car.GetInterface<IFObject>("ghost"));
             Assert.Contains("[Error:] torneTec.EIF.Object: For Object 'C.Car' skipped not available child object 'C.Ghost'", console.ToString());
+
+            // A parent without IFInterfaceGetter is passed over: the object answers for itself.
+            Object plain = new Object("C.Plain", new object());
+            Assert.Empty(Object.GetChildNames(plain));
+            Assert.Null(Object.GetInterface<IFObject>(plain, "front"));
+            Assert.Same(plain, Object.GetInterface<IFObject>(plain));
         }
 
         [Fact]

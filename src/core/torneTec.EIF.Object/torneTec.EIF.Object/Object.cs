@@ -75,7 +75,7 @@ namespace torneTec.EIF
                 object parent = pGetter.GetParent();
                 if (null != parent)
                 {
-                    List<string> parentInterfaces = Object.GetInterfaces(obj.GetType());
+                    List<string> parentInterfaces = Object.GetInterfaces(parent.GetType());
 
                     if (parentInterfaces.Contains(typeof(IFInterfaceGetter).ToString()))
                     {
@@ -108,7 +108,7 @@ namespace torneTec.EIF
                 object parent = pGetter.GetParent();
                 if (null != parent)
                 {
-                    List<string> parentInterfaces = Object.GetInterfaces(obj.GetType());
+                    List<string> parentInterfaces = Object.GetInterfaces(parent.GetType());
 
                     if (parentInterfaces.Contains(typeof(IFInterfaceGetter).ToString()))
                     {
@@ -158,7 +158,7 @@ namespace torneTec.EIF
                 object parent = pGetter.GetParent();
                 if (null != parent)
                 {
-                    List<string> parentInterfaces = Object.GetInterfaces(obj.GetType());
+                    List<string> parentInterfaces = Object.GetInterfaces(parent.GetType());
 
                     if (parentInterfaces.Contains(typeof(IFInterfaceGetter).ToString()))
                     {
