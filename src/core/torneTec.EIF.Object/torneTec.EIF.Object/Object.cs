@@ -273,10 +273,8 @@ namespace torneTec.EIF
 
         public virtual IFType GetInterface<IFType>(string name)
         {
-            Type ifType = typeof(IFType);
-            string ifTypeName = ifType.ToString();
+            string ifTypeName = typeof(IFType).ToString();
 
-            Type objType = this.GetType();
             // check if we have a child object that can handle the Interface request.
             if (Child.ContainsKey(name))
             {
@@ -296,10 +294,7 @@ namespace torneTec.EIF
 
         private static IFType LoadChildObject<IFType>(string name, ObjectTypeInfo objectInfo, Object parent)
         {
-            Type ifType = typeof(IFType);
-            string ifTypeName = ifType.ToString();
-
-            IFType retObj = default(IFType);
+            string ifTypeName = typeof(IFType).ToString();
 
             if (null == objectInfo)
             {
@@ -320,8 +315,7 @@ namespace torneTec.EIF
             {
                 if (childObject.Interface.Contains(ifTypeName))
                 {
-                    IFType t = LoadChildObjectPerform<IFType>(name, childObject, parent);
-                    return t;
+                    return LoadChildObjectPerform<IFType>(name, childObject, parent);
                 }
             }
 
@@ -331,18 +325,15 @@ namespace torneTec.EIF
             {
                 if (HasChildInterface("", ifTypeName, childObject))
                 {
-                    IFType t = LoadChildObjectPerform<IFType>(name, childObject, parent);
-                    return t;
+                    return LoadChildObjectPerform<IFType>(name, childObject, parent);
                 }
             }
-            return retObj;
+            return default(IFType);
         }
 
         private static IFType LoadChildObjectPerform<IFType>(string name, ObjectTypeInfo objectInfoParam, Object parent)
         {
             ObjectTypeInfo objectInfo = objectInfoParam;
-            Type ifType = typeof(IFType);
-            string ifTypeName = ifType.ToString();
 
             IFType retObj = default(IFType);
             List<string> ifList = null;
@@ -458,16 +449,13 @@ namespace torneTec.EIF
        
         private static ObjType LoadAssembly<ObjType>(ObjectTypeInfo objectInfo, Object baseObject)
         {
-            ObjType retVal;
-
 			object obj = objectInfo.CreateInstance(baseObject);
 			if (null == obj)
 			{
 				return default(ObjType);
 			}
 
-            retVal = (ObjType)obj;
-            return retVal;
+            return (ObjType)obj;
         }
         #endregion
 
@@ -602,10 +590,9 @@ namespace torneTec.EIF
             ObjectTypeInfo objectInfo = ObjectTypeDatabase[objectType].Child[""].Values.First();
             if (!objectInfo.Interface.Contains(interfaceType)) { return null; }
 
-			Assembly myAssembly = null;
 			// Build path to file which should have been parsed from the location 
 			string pathToDll = GetFilePathFromLocation(objectInfo.LocationDLL);
-			myAssembly = Assembly.LoadFile(pathToDll);
+			Assembly myAssembly = Assembly.LoadFile(pathToDll);
 			
 			if (null == myAssembly) { return null; }
 
@@ -616,9 +603,8 @@ namespace torneTec.EIF
 
                 if (ifType != null)
                 {
-                    Object obj = null;
 					// found, now make a new instance out of the object.
-					obj = System.Activator.CreateInstance(myType) as Object;
+					Object obj = System.Activator.CreateInstance(myType) as Object;
 
                     obj.SetObjType(objectType);
                     return obj;
