@@ -331,10 +331,8 @@ namespace torneTec.EIF
             return default(IFType);
         }
 
-        private static IFType LoadChildObjectPerform<IFType>(string name, ObjectTypeInfo objectInfoParam, Object parent)
+        private static IFType LoadChildObjectPerform<IFType>(string name, ObjectTypeInfo objectInfo, Object parent)
         {
-            ObjectTypeInfo objectInfo = objectInfoParam;
-
             IFType retObj = default(IFType);
             List<string> ifList = null;
             if (!objectInfo.VirtualObject)
@@ -360,11 +358,11 @@ namespace torneTec.EIF
                     parent.ChildInterfacesByInterface.Add(name, new Dictionary<string, object>());
                 }
 
-                foreach (string f in ifList)
+                foreach (string ifName in ifList)
                 {
-                    if (!parent.ChildInterfacesByInterface[name].ContainsKey(f))
+                    if (!parent.ChildInterfacesByInterface[name].ContainsKey(ifName))
                     {
-                        parent.ChildInterfacesByInterface[name].Add(f, retObj);
+                        parent.ChildInterfacesByInterface[name].Add(ifName, retObj);
                     }
                 }
             }
@@ -374,9 +372,9 @@ namespace torneTec.EIF
             {
                 parent.ChildObjectsByType.Add(name, new Dictionary<string, Object>());
             }
-            if (!parent.ChildObjectsByType[name].ContainsKey(objectInfoParam.Type))
+            if (!parent.ChildObjectsByType[name].ContainsKey(objectInfo.Type))
             {
-                parent.ChildObjectsByType[name].Add(objectInfoParam.Type, parent);
+                parent.ChildObjectsByType[name].Add(objectInfo.Type, parent);
             }
 
             // configuration copy
@@ -396,9 +394,8 @@ namespace torneTec.EIF
             return retObj;
         }
 
-        private static bool HasChildInterface(string name, string type, ObjectTypeInfo objectInfoParam)
+        private static bool HasChildInterface(string name, string type, ObjectTypeInfo objectInfo)
         {
-            ObjectTypeInfo objectInfo = objectInfoParam;
             if (objectInfo.Interface.Contains(type))
             {
                 return true;
