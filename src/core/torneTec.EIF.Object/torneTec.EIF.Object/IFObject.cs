@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using torneTec.EIF;
-
 
 namespace torneTec.EIF
 {

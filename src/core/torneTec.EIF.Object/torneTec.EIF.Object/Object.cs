@@ -511,7 +511,6 @@ namespace torneTec.EIF
 
         public static IFType CreateObject<IFType>(string type)
         {
-            Object obj = null;
             if ((SingeltonObjects.ContainsKey(type)) && (null != SingeltonObjects[type]))
             {
                 return SingeltonObjects[type].GetInterface<IFType>();
@@ -522,7 +521,7 @@ namespace torneTec.EIF
                 return default(IFType);
             }
             ObjectTypeInfo objectInfo = ObjectTypeDatabase[type];
-            obj = new Object(objectInfo);
+            Object obj = new Object(objectInfo);
 
             if (CreateType.Singleton == objectInfo.CreateType)
             {
@@ -1023,7 +1022,6 @@ namespace torneTec.EIF
 
             public object CreateInstance(object baseObject)
             {
-                object retObj = null;
                 if (null != Obj)
                 {
                     return Obj;
@@ -1033,7 +1031,7 @@ namespace torneTec.EIF
             	object[] args = new object[1];
 				args[0] = baseObject;
                 
-				retObj = System.Activator.CreateInstance(AssemblyType, args);
+				object retObj = System.Activator.CreateInstance(AssemblyType, args);
                 if (CreateType.Singleton == this.CreateType)
                 {
                     Obj = retObj;
